@@ -151,10 +151,11 @@ public class DragTests : ViewerTest
 	{
 		host = new Host(false);
 		host.Do("wait 50");
-		Drag(400, 300, 450);
+		host.Do("down 400 300");
+		host.Do("drag 450 300");
 		Vector3 dragged = Cam.position;
 		host = new Host(false);
-		host.Do("wait 53");
+		host.Do("wait 52");
 		Near(Cam.position, dragged);
 
 		Framed();
@@ -164,11 +165,12 @@ public class DragTests : ViewerTest
 		host.Do("wait 160");
 		Vector3 pivot = host.RotationTarget.transform.position;
 		Assert.Equal(6, host.SideView.GetComponent<SlideCam>().rotateDist, 3);
-		Vector3 forward = Cam.forward;
+		Vector3 forward = Cam.forward, before = Cam.position;
 
 		Drag(400, 300, 450);
 
 		Assert.Equal(6, Vector3.Distance(pivot, Cam.position), 3);
+		Assert.Equal(2 * 6 * Mathf.Sin(5 * Mathf.Deg2Rad), Vector3.Distance(before, Cam.position), 3);
 		Assert.Equal(10, Angle(forward, Cam.forward), 1);
 	}
 }
