@@ -39,11 +39,11 @@ namespace UnityEngine
 	{
 		internal N.Quaternion q;
 		internal Quaternion(N.Quaternion q) { this.q = q; }
-		public static Quaternion identity => new Quaternion(N.Quaternion.Identity);
+		internal static Quaternion identity => new Quaternion(N.Quaternion.Identity);
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(a.q * b.q);
 		public static Vector3 operator *(Quaternion r, Vector3 v) => Vector3.From(N.Vector3.Transform(v.N, r.q));
 		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => new Quaternion(N.Quaternion.Slerp(a.q, b.q, System.Math.Clamp(t, 0f, 1f)));
-		public static Quaternion Inverse(Quaternion r) => new Quaternion(N.Quaternion.Inverse(r.q));
+		internal static Quaternion Inverse(Quaternion r) => new Quaternion(N.Quaternion.Inverse(r.q));
 		internal static Quaternion AngleAxis(float degrees, Vector3 axis) =>
 			axis.magnitude < 1e-5f ? identity : new Quaternion(N.Quaternion.CreateFromAxisAngle(axis.normalized.N, degrees * Mathf.Deg2Rad));
 
@@ -62,8 +62,8 @@ namespace UnityEngine
 	{
 		public Vector3 center, size;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-		public Vector3 min => center - size / 2;
-		public Vector3 max => center + size / 2;
+		internal Vector3 min => center - size / 2;
+		internal Vector3 max => center + size / 2;
 
 		public void Encapsulate(Bounds b)
 		{
@@ -76,7 +76,7 @@ namespace UnityEngine
 	public struct Ray
 	{
 		public Vector3 origin, direction;
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+		internal Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 	}
 
 	public struct RaycastHit

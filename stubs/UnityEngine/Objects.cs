@@ -32,7 +32,7 @@ namespace UnityEngine
 			all.Add(this);
 		}
 
-		public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+		internal bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value) => activeSelf = value;
 
 		public T AddComponent<T>() where T : Component, new()
@@ -76,7 +76,7 @@ namespace UnityEngine
 		private Transform parentTransform;
 		private readonly List<Transform> children = new List<Transform>();
 		public Vector3 localPosition;
-		public Quaternion localRotation = Quaternion.identity;
+		internal Quaternion localRotation = Quaternion.identity;
 
 		/// <summary>Setting it keeps the world pose, as in the engine.</summary>
 		public Transform parent
