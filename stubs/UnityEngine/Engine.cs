@@ -17,20 +17,20 @@ namespace UnityEngine
 		public static void RunFrame()
 		{
 			Time.frameCount++;
-			Camera[] cameras = Object.FindAll<Camera>(true);
+			Camera[] cameras = Object.FindAll<Camera>();
 			foreach (Camera c in cameras)
 				c.lastPosition ??= c.transform.position;
-			foreach (MonoBehaviour b in Object.FindAll<MonoBehaviour>(true).Where(b => !b.awoken))
+			foreach (MonoBehaviour b in Object.FindAll<MonoBehaviour>().Where(b => !b.awoken))
 			{
 				b.awoken = true;
 				Call(b, "Awake");
 			}
-			foreach (MonoBehaviour b in Object.FindAll<MonoBehaviour>(true).Where(b => b.enabled && !b.started))
+			foreach (MonoBehaviour b in Object.FindAll<MonoBehaviour>().Where(b => b.enabled && !b.started))
 			{
 				b.started = true;
 				Call(b, "Start");
 			}
-			foreach (MonoBehaviour b in Object.FindAll<MonoBehaviour>(true).Where(b => b.enabled))
+			foreach (MonoBehaviour b in Object.FindAll<MonoBehaviour>().Where(b => b.enabled))
 				Call(b, "Update");
 			Input.EndFrame();
 			foreach (Camera c in cameras)
@@ -88,7 +88,7 @@ namespace UnityEngine
 		{
 			hitInfo = default;
 			float nearest = maxDistance;
-			foreach (Renderer r in Object.FindAll<Renderer>(true).Where(r => (layerMask & (1 << r.gameObject.layer)) != 0))
+			foreach (Renderer r in Object.FindAll<Renderer>().Where(r => (layerMask & (1 << r.gameObject.layer)) != 0))
 			{
 				float? d = Entry(ray, r.bounds);
 				if (d <= nearest)

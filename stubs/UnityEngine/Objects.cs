@@ -11,9 +11,9 @@ namespace UnityEngine
 		public string name { get; set; }
 		public static implicit operator bool(Object o) => o != null;
 
-		/// <summary>Components of type T, in scene order; with activeOnly, those on active objects alone.</summary>
-		internal static T[] FindAll<T>(bool activeOnly) where T : Component =>
-			GameObject.all.Where(g => !activeOnly || g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
+		/// <summary>Components of type T on active objects, in scene order.</summary>
+		internal static T[] FindAll<T>() where T : Component =>
+			GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
 	}
 
 	public class GameObject : Object
@@ -143,7 +143,7 @@ namespace UnityEngine
 		internal Vector3? lastPosition;
 
 		public static Camera main => allCameras.FirstOrDefault(c => c.tag == "MainCamera");
-		public static Camera[] allCameras => FindAll<Camera>(true).Where(c => c.enabled).ToArray();
+		public static Camera[] allCameras => FindAll<Camera>().Where(c => c.enabled).ToArray();
 
 		/// <summary>Screen pixels count from the bottom-left corner.</summary>
 		public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(new Vector3(position.x / ScreenWidth, position.y / ScreenHeight, 0));
