@@ -54,7 +54,7 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
-		public new string name { get => gameObject.name; set => gameObject.name = value; }
+		public new string name => gameObject.name;
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public Camera camera => gameObject.camera;
 		public Renderer renderer => gameObject.renderer;
