@@ -177,9 +177,10 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			EndFrame();
-			SetMouse(Vector3.zero, false);
-			heldBefore = false;
+			held = heldBefore = false;
+			mousePosition = Vector3.zero;
+			scroll = 0;
+			touches = new Touch[0];
 			lastTouches.Clear();
 		}
 	}
