@@ -31,6 +31,7 @@ public class Host
 		Organ("Digestive_Stomach_Geo", new Vector3(-0.6f, 0.8f, 0), new Vector3(0.6f, 0.6f, 0.6f));
 		Organ("Digestive_Small_Intestine_Geo", new Vector3(0, -0.2f, 0), new Vector3(1, 0.8f, 0.6f));
 		Organ("Digestive_Large_Intestine_Geo", new Vector3(0, -1.1f, 0), new Vector3(1.6f, 0.4f, 0.6f));
+		Organ("Endocrine_Pancreas_Geo", new Vector3(0.75f, 0.35f, 0), new Vector3(0.6f, 0.2f, 0.4f));
 
 		FrontView = new GameObject("FrontView");
 		FrontView.transform.position = new Vector3(0, 0.5f, -6);

@@ -26,7 +26,7 @@ public class FloatyTextLogic : MonoBehaviour {
 	private string smallIntestineDes = "After being in the stomach, \nfood enters the small intestine. \nIt has three parts: the Duodenum, \nJejunum, and Ileum. \nIt functions in the chemical digestion of food \nand absorption of nutrients into your blood.";
 	private string stomachDes = "The stomach's primary role is \nto act as a temporary container for food. \nWhile food is in the stomach, \nit is churned and mixed with gastric juices \nto form chyme.";
 	private string esophagusDes = "The long tube between the pharynx \nand the stomach. \nIt uses rhythmic muscle movements \n(called peristalsis) to push food \ndown the esophageal tube.";
-	private string pancreasDes = "The pancreas is a dual-function gland, \nhaving features of both exocrine \nand endocrine glands. \nAs an exocrine gland, \nit secretes digestive enzymes that \nassist the digestion of carbohydrates, \nfats and protein in the small intestine. \nAs an exocrine gland, it secretes hormones \n(insulin, glucagon, and somatostatin) \nthat control the level of sugar in the blood. ";
+	private string pancreasDes = "The pancreas is a dual-function gland, \nhaving features of both exocrine \nand endocrine glands. \nAs an exocrine gland, \nit secretes digestive enzymes that \nassist the digestion of carbohydrates, \nfats and protein in the small intestine. \nAs an endocrine gland, it secretes hormones \n(insulin, glucagon, and somatostatin) \nthat control the level of sugar in the blood. ";
 	
 	
 	private TextMesh cameraText;

@@ -62,6 +62,7 @@ public class SceneDirector : MonoBehaviour {
 		
 		// currentSlideNumber must index an element of slides; an empty list throws here.
 		slide = slides[currentSlideNumber].slide;
+		nextSlide = currentSlideNumber;
 		
 		SetMainCameraSlide(slide);
 		

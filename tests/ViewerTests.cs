@@ -226,6 +226,10 @@ public class OrganPickTests : ViewerTest
 		Assert.Equal(0, Rim("Digestive_Stomach_Geo"));
 		Assert.Equal("Liver", host.Label.text);
 		Assert.StartsWith("A large organ located above", host.OrganDescription.text);
+
+		Click(435, 299);
+		Assert.Equal("Pancreas", host.Label.text);
+		Assert.Contains("As an endocrine gland, it secretes hormones", host.OrganDescription.text);
 	}
 
 	[Fact]
