@@ -65,12 +65,12 @@ public class FlyCamUserControl : MonoBehaviour {
 			// drag y about its right axis.
 			if(flyCam.target&&!flyCam.target.GetComponent<Camera>()){
 				//rotateAround
-				Vector3 deltaAngles = new Vector3(-selectDelta[1],selectDelta[0],0);
+				Vector3 deltaAngles = new Vector3(-selectDelta.y,selectDelta.x,0);
 				transform.RotateAround(flyCam.target.transform.position,transform.rotation*deltaAngles.normalized,deltaAngles.magnitude*rotateFactor);
 			}else if(flyCam.target&&flyCam.target.GetComponent<SlideCam>()){
 				//rotateAround
 				Transform rotTarget = flyCam.target.transform.Find("RotationTarget");
-				Vector3 deltaAngles = new Vector3(-selectDelta[1],selectDelta[0],0);
+				Vector3 deltaAngles = new Vector3(-selectDelta.y,selectDelta.x,0);
 				transform.RotateAround(rotTarget.position,transform.rotation*deltaAngles.normalized,deltaAngles.magnitude*rotateFactor);
 			}
 			else{
