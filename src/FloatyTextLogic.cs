@@ -21,7 +21,7 @@ public class FloatyTextLogic : MonoBehaviour {
 	private string bileDuctDes = "The bile duct is long tube-like structure \nthat connects the liver to the intestine. \nThe bile from the liver is transported \nto the intestine by the bile duct.";
 	private string largeIntestineDes = "After passing through the small intestine, \nfood passes into the large intestine. \nIt has three parts: the cecum, colon, and rectum.  \nIt removes water and any remaining absorbable \nnutrients from the food before \nsending the indigestible matter to the rectum.";
 	private string appendixDes = "A narrow pouch of tissue extending from \nthe inferior end of the cecum. \nThe submucosa of the appendix contains \nmany masses of lymphoid tissue";
-	private string gallBaldderDes = "A small, sac-like organ that aids in fat digestion \nand concentrates bile produced by the liver. \nDuring storage in the gallbladder, bile becomes \nmore concentrated which increases its potency \nand intensifies its effect on fats.";
+	private string gallBladderDes = "A small, sac-like organ that aids in fat digestion \nand concentrates bile produced by the liver. \nDuring storage in the gallbladder, bile becomes \nmore concentrated which increases its potency \nand intensifies its effect on fats.";
 	private string liverDes = "A large organ located above \nand in front of the stomach. \nIt filters toxins from the blood, regulates blood sugar, \nand produces bile (which breaks down fats).";
 	private string smallIntestineDes = "After being in the stomach, \nfood enters the small intestine. \nIt has three parts: the Duodenum, \nJejunum, and Ileum. \nIt functions in the chemical digestion of food \nand absorption of nutrients into your blood.";
 	private string stomachDes = "The stomach's primary role is \nto act as a temporary container for food. \nWhile food is in the stomach, \nit is churned and mixed with gastric juices \nto form chyme.";
@@ -207,7 +207,7 @@ public class FloatyTextLogic : MonoBehaviour {
 		bodyParts.Add(new BodyPart("plastic_boy_digestive:plastic_boy_male_interals:Digestive_Bileduct_Geo", "Bile Duct", bileDuctDes));
 		bodyParts.Add(new BodyPart("plastic_boy_digestive:plastic_boy_male_interals:Digestive_Large_Intestine_Geo", "Large Intestine", largeIntestineDes));
 		bodyParts.Add(new BodyPart("plastic_boy_digestive:plastic_boy_male_interals:Digestive_Appendix_Geo", "Appendix", appendixDes));
-		bodyParts.Add(new BodyPart("plastic_boy_digestive:plastic_boy_male_interals:Digestive_Gall_Bladder_Geo", "Gall Baldder", gallBaldderDes));
+		bodyParts.Add(new BodyPart("plastic_boy_digestive:plastic_boy_male_interals:Digestive_Gall_Bladder_Geo", "Gall Baldder", gallBladderDes));
 		bodyParts.Add(new BodyPart("plastic_boy_digestive:plastic_boy_male_interals:Digestive_Liver_Geo", "Liver", liverDes));
 		bodyParts.Add(new BodyPart("plastic_boy_digestive:plastic_boy_male_interals:Digestive_Small_Intestine_Geo", "Small Intestine", smallIntestineDes));
 		bodyParts.Add(new BodyPart("plastic_boy_digestive:plastic_boy_male_interals:Digestive_Stomach_Geo", "Stomach", stomachDes));	
