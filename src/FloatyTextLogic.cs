@@ -154,13 +154,9 @@ public class FloatyTextLogic : MonoBehaviour {
 	
 	private void Update3DText(string name)
 	{
-		string labelText = NameToLabel(name);
-		 
-		cameraText.text = labelText;
+		cameraText.text = NameToLabel(name);
 		
-		string descriptionString = NameToDescription(name);
-		
-		descriptionText.text = descriptionString;
+		descriptionText.text = NameToDescription(name);
 	}
 	
 	/// <summary>

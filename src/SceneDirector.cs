@@ -75,8 +75,7 @@ public class SceneDirector : MonoBehaviour {
 		audio.clip = slideSound;
 		
 		// Only the viewer camera stays on; slide cameras exist just as flight target poses.
-		Camera[] cameras = Camera.allCameras;
-		foreach (Camera c in cameras) {
+		foreach (Camera c in Camera.allCameras) {
 			
 			if(c.name != "LorvevioViewerCamera")
 			{
@@ -87,11 +86,8 @@ public class SceneDirector : MonoBehaviour {
 		
 		// FindObjectsOfTypeAll also returns inactive listeners, so every extra listener ends up
 		// disabled, leaving one active.
-		Object[] listeners = Resources.FindObjectsOfTypeAll(typeof(AudioListener));
-		foreach(Object o in listeners)
+		foreach(AudioListener al in Resources.FindObjectsOfTypeAll(typeof(AudioListener)))
 		{
-			AudioListener al = (AudioListener)o;
-			
 			if(al.name != "LorvevioViewerCamera")
 			{
 				al.enabled = false;
